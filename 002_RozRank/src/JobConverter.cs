@@ -23,13 +23,13 @@ namespace RozRank
             var job = (LibRoz.Job)value;
             switch (job)
             {
-                case LibRoz.Job.AnyClass: return "전승 2차";
-                case LibRoz.Job.AnyClass1: return "전승 1차";
-                case LibRoz.Job.AnyClass2: return "비전승 2차";
-                case LibRoz.Job.AnyClass3: return "비전승 1차";
+                case LibRoz.Job.AllSecondTranscendent: return "전승 2차";
+                case LibRoz.Job.AllFirstTranscendent: return "전승 1차";
+                case LibRoz.Job.AllSecond: return "비전승 2차";
+                case LibRoz.Job.AllFirst: return "비전승 1차";
                 case LibRoz.Job.All: return "모든 직업";
                 case LibRoz.Job.Novice: return "노비스";
-                case LibRoz.Job.Swordman: return "소드맨";
+                case LibRoz.Job.Swordsman: return "소드맨";
                 case LibRoz.Job.Magician: return "매지션";
                 case LibRoz.Job.Archer: return "아처";
                 case LibRoz.Job.Acolyte: return "어콜라이트";
@@ -49,26 +49,26 @@ namespace RozRank
                 case LibRoz.Job.Bard: return "바드";
                 case LibRoz.Job.Dancer: return "댄서";
                 case LibRoz.Job.Ninja: return "닌자";
-                case LibRoz.Job.Novice2: return "노비스 하이";
-                case LibRoz.Job.Swordman2: return "소드맨 하이";
-                case LibRoz.Job.Magician2: return "매지션 하이";
-                case LibRoz.Job.Archer2: return "아처 하이";
-                case LibRoz.Job.Acolyte2: return "어콜라이트 하이";
-                case LibRoz.Job.Merchant2: return "머첸트 하이";
-                case LibRoz.Job.Thief2: return "씨프 하이";
-                case LibRoz.Job.Knight2: return "로드나이트";
-                case LibRoz.Job.Priest2: return "하이프리스트";
-                case LibRoz.Job.Wizard2: return "하이위저드";
-                case LibRoz.Job.Blacksmith2: return "화이트스미스";
-                case LibRoz.Job.Hunter2: return "스나이퍼";
-                case LibRoz.Job.Assassin2: return "어쌔신크로스";
-                case LibRoz.Job.Crusader2: return "팔라딘";
-                case LibRoz.Job.Monk2: return "챔피언";
-                case LibRoz.Job.Sage2: return "프로페서";
-                case LibRoz.Job.Rogue2: return "스토커";
-                case LibRoz.Job.Alchemist2: return "크리에이터";
-                case LibRoz.Job.Bard2: return "클로운";
-                case LibRoz.Job.Dancer2: return "집시";
+                case LibRoz.Job.NoviceHigh: return "노비스 하이";
+                case LibRoz.Job.SwordsmanHigh: return "소드맨 하이";
+                case LibRoz.Job.MagicianHigh: return "매지션 하이";
+                case LibRoz.Job.ArcherHigh: return "아처 하이";
+                case LibRoz.Job.AcolyteHigh: return "어콜라이트 하이";
+                case LibRoz.Job.MerchantHigh: return "머첸트 하이";
+                case LibRoz.Job.ThiefHigh: return "씨프 하이";
+                case LibRoz.Job.LordKnight: return "로드나이트";
+                case LibRoz.Job.HighPriest: return "하이프리스트";
+                case LibRoz.Job.HighWizard: return "하이위저드";
+                case LibRoz.Job.Whitesmith: return "화이트스미스";
+                case LibRoz.Job.Sniper: return "스나이퍼";
+                case LibRoz.Job.AssassinCross: return "어쌔신크로스";
+                case LibRoz.Job.Paladin: return "팔라딘";
+                case LibRoz.Job.Champion: return "챔피언";
+                case LibRoz.Job.Professor: return "프로페서";
+                case LibRoz.Job.Stalker: return "스토커";
+                case LibRoz.Job.Creator: return "크리에이터";
+                case LibRoz.Job.Minstrel: return "클로운";
+                case LibRoz.Job.Gypsy: return "집시";
                 // A Job with no case here shows as an empty cell and exports as an empty string.
                 default: return null;
             }

@@ -37,7 +37,7 @@ namespace RozRank
             new Dictionary<string, Server>()
             {
                 {"묘르닐", Server.Mjolnir},
-                {"브륀힐트", Server.Brunhild}
+                {"브륀힐트", Server.Brynhild}
             };
 
         /// <summary>
@@ -47,9 +47,9 @@ namespace RozRank
         public static IReadOnlyDictionary<string, IReadOnlyList<Job>> JobList { get; private set; } =
             new Dictionary<string, IReadOnlyList<Job>>()
             {
-                {"노비스", new List<Job>() {Job.Novice, Job.Novice2}},
+                {"노비스", new List<Job>() {Job.Novice, Job.NoviceHigh}},
                 {"비전승 1차", new List<Job>() {
-                    Job.Swordman, Job.Magician, Job.Archer,
+                    Job.Swordsman, Job.Magician, Job.Archer,
                     Job.Acolyte, Job.Merchant, Job.Thief,
                     Job.Ninja
                 }},
@@ -61,17 +61,17 @@ namespace RozRank
                     Job.Dancer
                 }},
                 {"전승 1차", new List<Job>() {
-                    Job.Swordman2, Job.Magician2, Job.Archer2,
-                    Job.Acolyte2, Job.Merchant2, Job.Thief2
+                    Job.SwordsmanHigh, Job.MagicianHigh, Job.ArcherHigh,
+                    Job.AcolyteHigh, Job.MerchantHigh, Job.ThiefHigh
                 }},
                 {"전승 2차", new List<Job>() {
-                    Job.Knight2, Job.Priest2, Job.Wizard2,
-                    Job.Blacksmith2, Job.Hunter2, Job.Assassin2,
-                    Job.Crusader2, Job.Monk2, Job.Sage2,
-                    Job.Rogue2, Job.Alchemist2, Job.Bard2,
-                    Job.Dancer2
+                    Job.LordKnight, Job.HighPriest, Job.HighWizard,
+                    Job.Whitesmith, Job.Sniper, Job.AssassinCross,
+                    Job.Paladin, Job.Champion, Job.Professor,
+                    Job.Stalker, Job.Creator, Job.Minstrel,
+                    Job.Gypsy
                 }},
-                {"전체", new List<Job>() {Job.All, Job.AnyClass3, Job.AnyClass2, Job.AnyClass1, Job.AnyClass}}
+                {"전체", new List<Job>() {Job.All, Job.AllFirst, Job.AllSecond, Job.AllFirstTranscendent, Job.AllSecondTranscendent}}
             };
 
         public IList<Tuple<uint, RankItem>> RankList
@@ -208,7 +208,7 @@ namespace RozRank
             var jobDesc = ((KeyValuePair<string, IReadOnlyList<Job>>)comboJobTree.SelectedItem).Key;
             var job = (Job)comboJob.SelectedValue;
 
-            checkBaby.IsEnabled = job == Job.Novice || job == Job.AnyClass3 || job == Job.AnyClass2 ||
+            checkBaby.IsEnabled = job == Job.Novice || job == Job.AllFirst || job == Job.AllSecond ||
                 jobDesc.Contains("비전승");
         }
 

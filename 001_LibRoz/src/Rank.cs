@@ -160,7 +160,7 @@ namespace LibRoz
                 client.Timeout = TimeSpan.FromMinutes(3);
 
                 // levels sorted
-                if (totalCount == 0)
+                if (nextPage == 1)
                 {
                     // The first count query uses minLevel 0, which takes in every level.
                     var response = client.GetAsync(CreateUri(Server, Job, Baby, true, 0, 1)).Result;
@@ -174,8 +174,8 @@ namespace LibRoz
                     if (totalCount > maxCount)
                     {
                         // Over the cap, the level search starts at 99 and lowers the minimum by 2
-                        // until at least maxCount characters qualify. For example, it tries 97,
-                        // then 95, and so on.
+                        // until at least maxCount characters qualify or it reaches 1. For example,
+                        // it tries 97, then 95, and so on.
                         totalCount = 0;
 
                         // adaptive test
@@ -196,7 +196,7 @@ namespace LibRoz
                                 minLevel = 1;
                                 break;
                             }
-                        } while (totalCount < maxCount);
+                        } while (totalCount < maxCount && minLevel > 1);
                     }
                     else
                     {

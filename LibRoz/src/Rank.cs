@@ -206,10 +206,10 @@ namespace LibRoz
 
                 // Only this request's outcome moves nextPage, so after a failed page the next call
                 // asks for the same page again.
-                var hrwResponse = client.GetAsync(CreateUri(Server, Job, Baby, false, minLevel, nextPage)).Result;
-                if (hrwResponse.IsSuccessStatusCode)
+                var htmlResponse = client.GetAsync(CreateUri(Server, Job, Baby, false, minLevel, nextPage)).Result;
+                if (htmlResponse.IsSuccessStatusCode)
                 {
-                    var htmlResult = hrwResponse.Content.ReadAsStringAsync().Result;
+                    var htmlResult = htmlResponse.Content.ReadAsStringAsync().Result;
 
                     var document = new HtmlDocument();
                     document.LoadHtml(htmlResult);
@@ -228,7 +228,7 @@ namespace LibRoz
                         var charImgUri = new Uri(charImgNode.GetAttributeValue("src", null));
                         // Splits the image file name on '_' and '.', so "4030_2.png" gives
                         // ["4030","2","png"]. That is job 4030 and sex flag 2.
-                        var lastSegmentFileName = charImgUri.Segments.Last().Split('_', '.');
+                        var fileNameParts = charImgUri.Segments.Last().Split('_', '.');
 
                         var hpLi = wrap.SelectSingleNode("ul/li[@class='ability_point']/ul[2]/li[1]/span[@class='num']");
                         // The text is "first/second", and each part is parsed as uint further
@@ -240,14 +240,14 @@ namespace LibRoz
 
                         // Codes 4023 to 4043 and 4222 mark babies. They map back to the base
                         // class, so 4030 becomes 7 and 4222 becomes 25.
-                        var job = uint.Parse(lastSegmentFileName[0]);
+                        var jobCode = uint.Parse(fileNameParts[0]);
                         rank.Add(new RankItem
                         {
                             Name = wrap.SelectSingleNode("ul/li[@class='character_name']/span").InnerText,
                             Guild = wrap.SelectSingleNode(".//dd[@class='guild_info']/a")?.InnerText,
-                            Job = (Job)(job >= 4023 && job <= 4043 ? job - 4023 : job == 4222 ? 25 : job),
-                            Baby = job >= 4023 && job <= 4043 || job == 4222,
-                            Female = string.Equals(lastSegmentFileName[1], "2"),
+                            Job = (Job)(jobCode >= 4023 && jobCode <= 4043 ? jobCode - 4023 : jobCode == 4222 ? 25 : jobCode),
+                            Baby = jobCode >= 4023 && jobCode <= 4043 || jobCode == 4222,
+                            Female = string.Equals(fileNameParts[1], "2"),
                             BLv = uint.Parse(wrap.SelectSingleNode("ul/li[@class='ability_point']/ul[1]/li[1]/em/span").InnerText),
                             JLv = uint.Parse(wrap.SelectSingleNode("ul/li[@class='ability_point']/ul[1]/li[2]/em/span").InnerText),
                             MHp = uint.Parse(hps[0]),

@@ -97,13 +97,13 @@ namespace LibRoz
             }
 
             var averages = new double[targetLevel];
-            var item = GetTargetAverage(type, startLevel, targetLevel, safeReagents, safeBlessings, averages);
+            var average = GetTargetAverage(type, startLevel, targetLevel, safeReagents, safeBlessings, averages);
             // A result of 0 counts as failure, so a real average of 0 cannot be told apart from an
             // error.
-            if (item == 0)
+            if (average == 0)
                 return null;
 
-            return new Tuple<double, double[]>(item, averages);
+            return new Tuple<double, double[]>(average, averages);
         }
     }
 }

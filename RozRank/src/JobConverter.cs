@@ -18,8 +18,8 @@ namespace RozRank
                 return null;
             }
 
-            // The four AnyClass values and All are group filters, not real jobs; each suffix-2
-            // value is the transcended form of the same base job.
+            // The four All* group values and All are filters, not real jobs; each value from
+            // NoviceHigh on is the transcended form of a base job.
             var job = (LibRoz.Job)value;
             switch (job)
             {

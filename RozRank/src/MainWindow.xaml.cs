@@ -200,8 +200,8 @@ namespace RozRank
         }
 
         /// <summary>
-        /// The baby flag applies only to the novice, the non-transcended groups, and their AnyClass
-        /// filters.
+        /// The baby flag applies only to the novice, the non-transcended groups, and their group
+        /// filters AllFirst and AllSecond.
         /// </summary>
         private void RefreshCheckBaby()
         {

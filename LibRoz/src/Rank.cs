@@ -62,31 +62,31 @@ namespace LibRoz
                 {
                     // The baby variant of a class is its code plus 4023, so baby Swordsman is
                     // 4024.
-                    uriString.Append(string.Format("{0},", 1 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 2 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 3 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 4 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 5 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 6 + (baby ? 4023 : 0)));
+                    uriString.Append(string.Format("{0},", 1 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 2 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 3 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 4 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 5 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 6 + (baby ? (int)Job.Baby : 0)));
                     // Ninja uses 4222 as its baby code, not 25 + 4023.
                     uriString.Append(string.Format("{0}", baby ? 4222 : 25));
                 }
                 else if(job == Job.AllSecond)
                 {
                     // Code 13 (TaeKwonKid) is not part of this list.
-                    uriString.Append(string.Format("{0},", 7 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 8 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 9 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 10 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 11 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 12 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 14 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 15 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 16 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 17 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 18 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0},", 19 + (baby ? 4023 : 0)));
-                    uriString.Append(string.Format("{0}", 20 + (baby ? 4023 : 0)));
+                    uriString.Append(string.Format("{0},", 7 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 8 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 9 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 10 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 11 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 12 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 14 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 15 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 16 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 17 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 18 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0},", 19 + (baby ? (int)Job.Baby : 0)));
+                    uriString.Append(string.Format("{0}", 20 + (baby ? (int)Job.Baby : 0)));
                 }
                 else if(job == Job.AllFirstTranscendent)
                 {
@@ -122,7 +122,7 @@ namespace LibRoz
                 else
                 {
                     // Any single class is offset by 4023 when baby is set.
-                    uriString.Append(string.Format("{0}", (int)job + (baby ? 4023 : 0)));
+                    uriString.Append(string.Format("{0}", (int)job + (baby ? (int)Job.Baby : 0)));
                 }
             }
             return new Uri(uriString.ToString());
@@ -245,8 +245,8 @@ namespace LibRoz
                         {
                             Name = wrap.SelectSingleNode("ul/li[@class='character_name']/span").InnerText,
                             Guild = wrap.SelectSingleNode(".//dd[@class='guild_info']/a")?.InnerText,
-                            Job = (Job)(jobCode >= 4023 && jobCode <= 4043 ? jobCode - 4023 : jobCode == 4222 ? 25 : jobCode),
-                            Baby = jobCode >= 4023 && jobCode <= 4043 || jobCode == 4222,
+                            Job = (Job)(jobCode >= (uint)Job.Baby && jobCode <= 4043 ? jobCode - (uint)Job.Baby : jobCode == 4222 ? 25 : jobCode),
+                            Baby = jobCode >= (uint)Job.Baby && jobCode <= 4043 || jobCode == 4222,
                             Female = string.Equals(fileNameParts[1], "2"),
                             BLv = uint.Parse(wrap.SelectSingleNode("ul/li[@class='ability_point']/ul[1]/li[1]/em/span").InnerText),
                             JLv = uint.Parse(wrap.SelectSingleNode("ul/li[@class='ability_point']/ul[1]/li[2]/em/span").InnerText),

@@ -139,10 +139,8 @@ namespace RozRank
             PanelEnabled = false;
             checkBaby.IsEnabled = false;
             ExportEnabled = false;
-            {
-                status.Content = "불러오는 중";
-                LoadAsync();
-            }
+            status.Content = "불러오는 중";
+            LoadAsync();
         }
 
         /// <summary>
@@ -401,12 +399,10 @@ namespace RozRank
 
                                 // rowIndex and cellIndex are already one past the last row and
                                 // column. Ten items and six columns give A1:F11.
-                                var lastRowIndex = rowIndex;
-                                var lastColumnIndex = cellIndex;
-                                table.@ref = new AreaReference(new CellReference(0, 0), new CellReference(lastRowIndex - 1, lastColumnIndex - 1)).FormatAsString();
+                                table.@ref = new AreaReference(new CellReference(0, 0), new CellReference(rowIndex - 1, cellIndex - 1)).FormatAsString();
 
                                 table.tableColumns = new CT_TableColumns() { count = (uint)cellIndex, tableColumn = new List<CT_TableColumn>() };
-                                for (var i = 0; i < lastColumnIndex; ++i)
+                                for (var i = 0; i < cellIndex; ++i)
                                 {
                                     table.tableColumns.tableColumn.Add(new CT_TableColumn() { id = (uint)(i + 1) });
                                 }
